@@ -104,7 +104,7 @@ namespace MFCS4SimApi.Adapter
 		{
 			try
 			{
-				return string.IsNullOrEmpty(value) ? "" : Base.SimplerAES.Encrypt(value);
+				return string.IsNullOrEmpty(value) ? "" : SimplerAES.Encrypt(value);
 			}
 			catch (Exception)
 			{
@@ -117,7 +117,7 @@ namespace MFCS4SimApi.Adapter
 			try
 			{
 				// Any failure to decrypt yields an empty password, so loading does not fail.
-				return string.IsNullOrEmpty(value) ? "" : Base.SimplerAES.Decrypt(value);
+				return string.IsNullOrEmpty(value) ? "" : SimplerAES.Decrypt(value);
 			}
 			catch (Exception)
 			{

@@ -18,9 +18,9 @@ namespace MFCS4SimApi.Adapter
 
 		public void LogMessage(string context, string message, LogLevel logLevel, LogOptions logOptions)
 		{
-			// ForceWrite bypasses the level filter, and with no configuration everything is
+			// Force bypasses the level filter, and with no configuration everything is
 			// logged. Levels at or below the configured level are written.
-			if ((logOptions.HasFlag(LogOptions.ForceWrite)) || (configuration == null) || (logLevel <= configuration.LogLevel))
+			if ((logOptions.HasFlag(LogOptions.Force)) || (configuration == null) || (logLevel <= configuration.LogLevel))
 			{
 				WriteLogMessage(context, message, logLevel);
 			}

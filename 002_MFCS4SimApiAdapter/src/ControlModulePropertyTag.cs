@@ -3,14 +3,9 @@ using MFCS4SimApi.Adapter.API;
 
 namespace MFCS4SimApi.Adapter
 {
-	public class ControlModulePropertyTag : Tag
+	public partial class ControlModulePropertyTag : Tag
 	{
 		public ControlModuleProperty ControlModuleProperty { get; }
-
-		public ControlModulePropertyTag(ControlModuleProperty controlModuleProperty, ControlModule controlModule, ITagIO tagIO) : base(controlModule.Name + "." + controlModuleProperty.Name, tagIO)
-		{
-			ControlModuleProperty = controlModuleProperty;
-		}
 
 		/// <summary>
 		/// Lets subclasses use a fixed tag name instead of "module.property".

@@ -2,9 +2,8 @@ using MFCS4SimApi.Base;
 
 namespace MFCS4SimApi.Adapter
 {
-  public class ControlModulePropertyTag : Tag
+  public partial class ControlModulePropertyTag : Tag
   {
-    public API.ControlModuleProperty ControlModuleProperty;
     public API.ControlModule ControlModule;
 
     public ControlModulePropertyTag(API.ControlModuleProperty controlModuleProperty, API.ControlModule controlModule, ITagIO tagIO)
@@ -12,11 +11,6 @@ namespace MFCS4SimApi.Adapter
     {
       ControlModuleProperty = controlModuleProperty;
       ControlModule = controlModule;
-    }
-
-    public override object GetValueFrom(API.ProcessData xData)
-    {
-      return xData?.Value;
     }
   }
 }
