@@ -29,7 +29,9 @@ namespace MFCS4SimApi.Adapter
       var controlModulePropertyTags = GetControlModulePropertyTags(tags);
       var indirectTags = controlModulePropertyTags.Select(t => t.ControlModuleProperty).Distinct().ToList();
       var processData = Api.ProcessData(DateTime.UtcNow, TimeSpan.Zero, 1, indirectTags).ToDictionary(x => x.Id);
-      Array.Copy(MapData(processData, controlModulePropertyTags), data, data.Length);
+      var values = MapData(processData, controlModulePropertyTags);
+      for (int j = 0; j < tags.Count; j++)
+        data[tags[j].Value] = values[j];
     }
 
     public void ReadDiscreteData(IList<KeyValuePair<ITag, int>> tags, object[][] data, string batchId, DateTime hint, ILogger logger)
@@ -54,7 +56,8 @@ namespace MFCS4SimApi.Adapter
 
       var mappedProcessDatas = (from x in processDatas group x by x.Timestamp into g select MapData(g.ToDictionary(x => x.Id), controlModulePropertyTags)).ToArray();
       for (int i = 0; i < data.Length; i++)
-        Array.Copy(mappedProcessDatas[i], data[i], tags.Count);
+        for (int j = 0; j < tags.Count; j++)
+          data[i][tags[j].Value] = mappedProcessDatas[i][j];
     }
 
 
