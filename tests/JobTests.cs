@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using MFCS4SimApi.Adapter;
+using MFCS4SimApi.Adapter.API;
 using MFCS4SimApi.Base;
 using MFCS4SimApi.Stubs;
 using Xunit;
@@ -71,6 +73,12 @@ namespace MFCS4SimApi.Tests
         // data.json: TIC101.PV is 20 + 4.5 k and TIC201.PV is 25 + 2 k at sample k.
         for (var k = 0; k < data.Length; k++)
           Assert.Equal(new object[] { "left alone", 20 + 4.5 * k, 25.0 + 2 * k }, data[k]);
+
+        // A server with fewer time points than rows fills the leading rows and leaves the others.
+        var rows = new[] { new object[] { "left alone", null }, new object[] { "left alone", null } };
+        var tagAndIndex = new List<KeyValuePair<ITag, int>> { new KeyValuePair<ITag, int>(tags[1], 1) };
+        new ControlModulePropertyTagIO(new OneTimePointApi()).ReadHistoricalData(tagAndIndex, rows, FirstSample, TimeSpan.FromMinutes(15), null);
+        Assert.Equal(new[] { new object[] { "left alone", 101.0 }, new object[] { "left alone", null } }, rows);
       }
     }
 
@@ -147,6 +155,25 @@ namespace MFCS4SimApi.Tests
       var port = ((IPEndPoint)probe.LocalEndpoint).Port;
       probe.Stop();
       return port;
+    }
+
+    /// <summary>
+    /// A server that has data at the first time point only; each value is its property's id.
+    /// </summary>
+    private class OneTimePointApi : IApi
+    {
+      public IList<ProcessData> ProcessData(DateTime beginTime, TimeSpan interval, int numObservations, IList<ControlModuleProperty> controlModuleProperties)
+      {
+        return controlModuleProperties.Select(p => new ProcessData { Id = p.MappingShortId, Value = p.MappingShortId, Timestamp = beginTime }).ToList();
+      }
+
+      public IList<Batch> Batches(DateTime beginTime, DateTime endTime) => throw new NotSupportedException();
+
+      public IList<Unit> Units() => throw new NotSupportedException();
+
+      public void Dispose()
+      {
+      }
     }
   }
 }

@@ -36,6 +36,8 @@ namespace MFCS4SimApi.Tests
       Assert.Equal((7u, LogLevel.Warning, 3ul, true, zone), (loaded.MaxConcurrentRequests, loaded.LogLevel, loaded.LogMaxSize, loaded.EnableMFCS49xServerWorkaround, loaded.MFCSServerTimeZone));
       Assert.Equal(("operator", "s3cret"), (loaded.UserName, loaded.Password));
       Assert.Null(Configuration.Load("NoSuchConfiguration"));
+      // A name that no zone of this machine has converts to no zone, which reads as the default.
+      Assert.Null(new TimeZoneNameConverter().ConvertFrom("(UTC+99:00) No Such Zone"));
     }
 
     [Fact]

@@ -55,7 +55,7 @@ namespace MFCS4SimApi.Adapter
         return;
 
       var mappedProcessDatas = (from x in processDatas group x by x.Timestamp into g select MapData(g.ToDictionary(x => x.Id), controlModulePropertyTags)).ToArray();
-      for (int i = 0; i < data.Length; i++)
+      for (int i = 0; i < data.Length && i < mappedProcessDatas.Length; i++)
         for (int j = 0; j < tags.Count; j++)
           data[i][tags[j].Value] = mappedProcessDatas[i][j];
     }

@@ -66,7 +66,7 @@ namespace MFCS4SimApi.Adapter
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
     {
       if (value?.GetType() == typeof(string))  // we are comparing strings here and not ZoneListItems
-        return ZoneList.TimeZoneNames.Where(z => z.ZoneDisplayName == (string)value).FirstOrDefault().ToString();
+        return ZoneList.TimeZoneNames.Where(z => z.ZoneDisplayName == (string)value).FirstOrDefault()?.ToString();
       return base.ConvertFrom(context, culture, value);
     }
   }
