@@ -37,7 +37,17 @@ namespace MFCS4SimApi.Adapter
 			var tagIO = new ControlModulePropertyTagIO(api);
 
 			// An empty zone id disables the time zone workaround in BatchNode.
-			var nodes = CreateNodes(api, logger, tagIO, configuration.EnableMFCS49xServerWorkaround ? configuration.GetTimeZoneId() : "");
+			IList<INode> nodes;
+			try
+			{
+				nodes = CreateNodes(api, logger, tagIO, configuration.EnableMFCS49xServerWorkaround ? configuration.GetTimeZoneId() : "");
+			}
+			catch (Exception)
+			{
+				// No connection owns the API client yet, so it and its HTTP client are disposed here.
+				api.Dispose();
+				throw;
+			}
 
 			return new Connection(configuration, logger, nodes, api);
 		}

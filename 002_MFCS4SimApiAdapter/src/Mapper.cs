@@ -29,7 +29,7 @@ namespace MFCS4SimApi.Adapter
         // create a BatchIdentifierTag by basing it on the existing control module output tag,
         // this to assure that it has the same range as other tags (which is useful if 
         // inside a data integration block the ranges are kept
-        var firstControlModule = unit.ControlModules.First() ??
+        var firstControlModule = unit.ControlModules.First(c => c.ControlModuleProperties.Any()) ??
           throw new ArgumentNullException(
             "firstControlModule",
             "Found no suitable base tag for BatchID tag");
