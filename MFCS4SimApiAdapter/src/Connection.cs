@@ -238,14 +238,14 @@ namespace MFCS4SimApi.Adapter
 			for (var i = 0; i < tags?.Length; i++)
 			{
 				var tag = tags[i];
-				var tagBinder = tag.TagIO;
+				var tagIO = tag.TagIO;
 				// Tags without a TagIO, such as NullTag, are skipped and their data slots are left
 				// untouched.
-				if (tagBinder == null) continue;
-				if (!map.TryGetValue(tagBinder, out var tagAndIndices))
+				if (tagIO == null) continue;
+				if (!map.TryGetValue(tagIO, out var tagAndIndices))
 				{
 					tagAndIndices = new List<KeyValuePair<ITag, int>>();
-					map.Add(tagBinder, tagAndIndices);
+					map.Add(tagIO, tagAndIndices);
 				}
 				tagAndIndices.Add(new KeyValuePair<ITag, int>(tag, i));
 			}

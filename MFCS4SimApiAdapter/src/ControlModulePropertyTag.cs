@@ -15,9 +15,9 @@ namespace MFCS4SimApi.Adapter
 			ControlModuleProperty = controlModuleProperty;
 		}
 
-		public override object GetValueFrom(ProcessData xData)
+		public override object GetValueFrom(ProcessData processData)
 		{
-			return xData?.Value;
+			return processData?.Value;
 		}
 	}
 
@@ -30,9 +30,9 @@ namespace MFCS4SimApi.Adapter
 		{
 		}
 
-		public override object GetValueFrom(ProcessData xData)
+		public override object GetValueFrom(ProcessData processData)
 		{
-			return xData?.BatchName;
+			return processData?.BatchName;
 		}
 	}
 }

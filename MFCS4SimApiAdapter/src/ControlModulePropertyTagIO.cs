@@ -27,8 +27,8 @@ namespace MFCS4SimApi.Adapter
         throw new ArgumentNullException("data");
 
       var controlModulePropertyTags = GetControlModulePropertyTags(tags);
-      var indirectTags = controlModulePropertyTags.Select(t => t.ControlModuleProperty).Distinct().ToList();
-      var processData = Api.ProcessData(DateTime.UtcNow, TimeSpan.Zero, 1, indirectTags).ToDictionary(x => x.Id);
+      var controlModuleProperties = controlModulePropertyTags.Select(t => t.ControlModuleProperty).Distinct().ToList();
+      var processData = Api.ProcessData(DateTime.UtcNow, TimeSpan.Zero, 1, controlModuleProperties).ToDictionary(x => x.Id);
       var values = MapData(processData, controlModulePropertyTags);
       for (int j = 0; j < tags.Count; j++)
         data[tags[j].Value] = values[j];
@@ -48,9 +48,9 @@ namespace MFCS4SimApi.Adapter
         throw new ArgumentNullException("data");
 
       var controlModulePropertyTags = GetControlModulePropertyTags(tags);
-      var indirectTags = controlModulePropertyTags.Select(t => t.ControlModuleProperty).Distinct().ToList();
+      var controlModuleProperties = controlModulePropertyTags.Select(t => t.ControlModuleProperty).Distinct().ToList();
       
-      var processDatas = Api.ProcessData(begin, interval, data.Length, indirectTags);
+      var processDatas = Api.ProcessData(begin, interval, data.Length, controlModuleProperties);
       if (!processDatas.Any())
         return;
 

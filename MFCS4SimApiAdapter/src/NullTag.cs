@@ -8,7 +8,7 @@ namespace MFCS4SimApi.Adapter
 		{
 		}
 
-		public override object GetValueFrom(API.ProcessData xData)
+		public override object GetValueFrom(API.ProcessData processData)
 		{
 			return null;
 		}

@@ -14,7 +14,7 @@ namespace MFCS4SimApi.Adapter
 
     public Base.ITagIO TagIO { get; }
 
-    public abstract object GetValueFrom(API.ProcessData xData);
+    public abstract object GetValueFrom(API.ProcessData processData);
 
     #region ITag Members
     public DateTime UpdateTime => DateTime.UtcNow;

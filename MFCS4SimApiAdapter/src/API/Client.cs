@@ -92,9 +92,9 @@ namespace MFCS4SimApi.Adapter.API
         throw new ArgumentException("maxParallelRequests must be one or higher");
 
       var maxRequestedTimeSpan = TimeSpan.FromHours(1.0);
-      var numChunks1 = 1 + (int) (interval.TotalSeconds * numObservations / maxRequestedTimeSpan.TotalSeconds);
+      var numChunksForMaxRequestedTimeSpan = 1 + (int) (interval.TotalSeconds * numObservations / maxRequestedTimeSpan.TotalSeconds);
 
-      var numChunks = Math.Min(numObservations, Math.Min(maxParallelRequests, numChunks1));
+      var numChunks = Math.Min(numObservations, Math.Min(maxParallelRequests, numChunksForMaxRequestedTimeSpan));
       var numObsPerChunk = Math.Min(numObservations, Math.Max(1, numObservations / numChunks));
 
       return (numChunks, numObsPerChunk);
