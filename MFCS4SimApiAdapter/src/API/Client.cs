@@ -37,7 +37,7 @@ namespace MFCS4SimApi.Adapter.API
 
     public IList<Batch> Batches(DateTime beginTime, DateTime endTime)
     {
-      var requestUri = new Uri("api/v1/Batches?start=" + beginTime.ToIsoString() + "&end=" + endTime.ToIsoString(), UriKind.Relative);
+      var requestUri = new Uri($"api/{ApiVersion.Version}/Batches?start={beginTime.ToIsoString()}&end={endTime.ToIsoString()}", UriKind.Relative);
       var response = this.client.GetAsync(requestUri).Result;
       response.EnsureSuccessStatusCode();
 
@@ -102,7 +102,7 @@ namespace MFCS4SimApi.Adapter.API
 
     public IList<Unit> Units()
     {
-      var requestUri = new Uri("api/v1/Units", UriKind.Relative);
+      var requestUri = new Uri($"api/{ApiVersion.Version}/Units", UriKind.Relative);
       var response = this.client.GetAsync(requestUri).Result;
       response.EnsureSuccessStatusCode();
 
