@@ -21,7 +21,7 @@ namespace MFCS4SimApi.Adapter
             return;
 
         var logPath = Misc.GetLogFilePath(configuration?.Name ?? "");
-        var maxSize = (ulong)((configuration?.LogMaxSize ?? 10L) * 1024L * 1024L);
+        var maxSize = (configuration?.LogMaxSize ?? 10L) * 1024L * 1024L;
         try
         {
           // Default maximum size of 10MB for service logs

@@ -7,7 +7,7 @@ namespace MFCS4SimApi.Adapter
     public static DateTime UnixTimeToManagedTime(long timeUnix)
     {
       if (timeUnix < 0)
-        return new DateTime(0, DateTimeKind.Utc);
+        return Base.Constants.EmptyDateTime;
 
       var utcRef = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
       return utcRef.AddTicks(timeUnix * TimeSpan.TicksPerSecond);
