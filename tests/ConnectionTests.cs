@@ -16,16 +16,16 @@ using Xunit;
 namespace MFCS4SimApi.Tests
 {
   /// <summary>
-  /// Each job through Connection.Create, as the example runs it, against the stand-in server and
-  /// its data.json (samples every 15 minutes from 2026-03-02 06:00 to 09:00 UTC).
+  /// Every use of the adapter through Connection.Create, as the example runs it, against the
+  /// stand-in server and its data.json (samples every 15 minutes from 2026-03-02 06:00 to 09:00 UTC).
   /// </summary>
-  public class JobTests : IDisposable
+  public class ConnectionTests : IDisposable
   {
     private static readonly DateTime FirstSample = new DateTime(2026, 3, 2, 6, 0, 0, DateTimeKind.Utc);
     private readonly string serverAddress = $"http://127.0.0.1:{FreePort()}/";
     private readonly MfcsServer server;
 
-    public JobTests()
+    public ConnectionTests()
     {
       Directory.CreateDirectory(Path.GetDirectoryName(Configuration.GetLogFilePath("")));
       server = new MfcsServer(serverAddress, Path.Combine(AppContext.BaseDirectory, "data.json"));
